@@ -115,10 +115,12 @@ internal class ExeArg
         }
         finally
         {
-            // Both objects are released even if reading fails; if creation itself threw, the
-            // argument here is still null.
-            Marshal.ReleaseComObject(shellLink);
-            Marshal.ReleaseComObject(shell);
+            // Each object is released even if reading fails, but only if it was created, so the
+            // error that stopped the read reaches the caller.
+            if (shellLink != null)
+                Marshal.ReleaseComObject(shellLink);
+            if (shell != null)
+                Marshal.ReleaseComObject(shell);
         }
     }
 
