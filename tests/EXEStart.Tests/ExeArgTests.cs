@@ -30,7 +30,7 @@ public class ExeArgTests
     [Fact]
     public void A_shortcut_that_cannot_be_read_reports_the_cause()
     {
-        var path = Path.GetTempFileName() + ".lnk";
+        var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".lnk");
         File.WriteAllText(path, "");
         // Without COM the shell object cannot be created: that error, not a failed release of the
         // objects never made, must reach the caller.

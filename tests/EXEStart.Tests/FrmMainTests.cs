@@ -80,7 +80,7 @@ public class FrmMainTests : IDisposable
     {
         var output = Path.Combine(folder, "out.txt");
         var item = list.Items.Cast<ListViewItem>().Single(x => x.Text == "alpha");
-        WriteScript(Path.Combine(folder, "alpha.cmd"), $"echo \"$(pwd) $@\" > {output}");
+        WriteScript(Path.Combine(folder, "alpha.cmd"), $"echo \"$(pwd) $@\" > {output}.part && mv {output}.part {output}");
         // Only a shortcut carries arguments and another working directory, and shortcuts cannot
         // be read here, so they are set by hand.
         var exe = (ExeArg)item.Tag;
