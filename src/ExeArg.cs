@@ -58,7 +58,7 @@ internal class ExeArg
                 // index 0.
                 IcoIndex = int.Parse(st[1]);
             }
-            catch (System.Exception)
+            catch (Exception)
             {
                 IcoIndex = 0;
             }
@@ -90,23 +90,23 @@ internal class ExeArg
 
     private void GetExeArgFromLnk(string filename)
     {
-        object shell = null;
-        object shellLink = null;
+        dynamic shell = null;
+        dynamic shellLink = null;
         try
         {
             // WScript.Shell is created late-bound by class ID, so no interop assembly is
             // referenced and each member is resolved through dynamic at run time.
             var shellType = Type.GetTypeFromCLSID(CLSID_WshShell);
             shell = Activator.CreateInstance(shellType);
-            shellLink = ((dynamic)shell).CreateShortcut(filename);
-            TargetPath = ((dynamic)shellLink).TargetPath;
-            IconLocation = ((dynamic)shellLink).IconLocation;
-            Description = ((dynamic)shellLink).Description;
-            Arguments = ((dynamic)shellLink).Arguments;
-            WindowStyle = ((dynamic)shellLink).WindowStyle;
-            WorkingDirectory = ((dynamic)shellLink).WorkingDirectory;
-            Hotkey = ((dynamic)shellLink).Hotkey;
-            FullName = ((dynamic)shellLink).FullName;
+            shellLink = shell.CreateShortcut(filename);
+            TargetPath = shellLink.TargetPath;
+            IconLocation = shellLink.IconLocation;
+            Description = shellLink.Description;
+            Arguments = shellLink.Arguments;
+            WindowStyle = shellLink.WindowStyle;
+            WorkingDirectory = shellLink.WorkingDirectory;
+            Hotkey = shellLink.Hotkey;
+            FullName = shellLink.FullName;
             Name = Path.GetFileNameWithoutExtension(filename);
             // Must run after TargetPath is read, since both the extension and the icon fallback
             // use it.
