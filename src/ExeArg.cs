@@ -77,11 +77,11 @@ internal class ExeArg
     {
         switch (style)
         {
-            case 1: //SW_NORMAL
+            case Program.SW_NORMAL:
                 return ProcessWindowStyle.Normal;
-            case 7: //SW_SHOWMINNOACTIVE
+            case Program.SW_SHOWMINNOACTIVE:
                 return ProcessWindowStyle.Minimized;
-            case 3: //SW_MAXIMIZE
+            case Program.SW_MAXIMIZE:
                 return ProcessWindowStyle.Maximized;
             default:
                 return ProcessWindowStyle.Normal;

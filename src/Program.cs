@@ -28,9 +28,9 @@ internal static class Program
     //     窗体最大化，激活
     private const int SW_SHOWMAXIMIZED = 3;
 
-    private const int SW_NORMAL = 1;
+    internal const int SW_NORMAL = 1;
 
-    private const int SW_MAXIMIZE = 3;
+    internal const int SW_MAXIMIZE = 3;
 
     //
     // 概要:
@@ -50,7 +50,7 @@ internal static class Program
     //
     // 概要:
     //     窗体最小化， 激活的窗口仍然激活。相当于点击最小化按钮
-    private const int SW_SHOWMINNOACTIVE = 7;
+    internal const int SW_SHOWMINNOACTIVE = 7;
 
     //
     // 概要:
