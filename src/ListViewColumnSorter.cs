@@ -27,8 +27,7 @@ public class ListViewColumnSorter : IComparer
         // otherwise text is compared case-insensitively.
         if (int.TryParse(listviewX.SubItems[SortColumn].Text, out xValue) && int.TryParse(listviewY.SubItems[SortColumn].Text, out xValue))
         {
-            var xInt = int.Parse(listviewX.SubItems[SortColumn].Text);
-            compareResult = xInt.CompareTo(int.Parse(listviewY.SubItems[SortColumn].Text));
+            compareResult = int.Parse(listviewX.SubItems[SortColumn].Text).CompareTo(int.Parse(listviewY.SubItems[SortColumn].Text));
         }
         else
         {
