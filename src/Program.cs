@@ -206,10 +206,10 @@ internal static class Program
             else
             {
                 // Several processes share the name: the first with a main window is taken, and if
-                // none has one, Process is null and the next line throws, which is reported as
+                // none has one, process is null and the next line throws, which is reported as
                 // Error.
-                var Process = proList.Find(x => x.MainWindowHandle != IntPtr.Zero);
-                hwnd = Process.MainWindowHandle;
+                var process = proList.Find(x => x.MainWindowHandle != IntPtr.Zero);
+                hwnd = process.MainWindowHandle;
                 result = Result.Have;
             }
         }
