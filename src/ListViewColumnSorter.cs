@@ -22,12 +22,12 @@ public class ListViewColumnSorter : IComparer
         var listviewX = (ListViewItem)x;
         var listviewY = (ListViewItem)y;
 
-        int xValue;
+        int xValue, yValue;
         // Numeric order is used only when both cells parse as integers, so "10" sorts after "9";
         // otherwise text is compared case-insensitively.
-        if (int.TryParse(listviewX.SubItems[SortColumn].Text, out xValue) && int.TryParse(listviewY.SubItems[SortColumn].Text, out xValue))
+        if (int.TryParse(listviewX.SubItems[SortColumn].Text, out xValue) && int.TryParse(listviewY.SubItems[SortColumn].Text, out yValue))
         {
-            compareResult = int.Parse(listviewX.SubItems[SortColumn].Text).CompareTo(int.Parse(listviewY.SubItems[SortColumn].Text));
+            compareResult = xValue.CompareTo(yValue);
         }
         else
         {
